@@ -67,11 +67,10 @@ namespace SetupExpand
             Console.WriteLine("RTX高级群插件安装程序路径：" + setupPath);
             Console.WriteLine();
 
-            if (File.Exists(setupPath))
+            if (File.Exists(setupPath) && File.Exists(batSetupPath))
             {
                 // The .rpi file only gates the run; what gets executed is setupPlugin.bat beside
-                // it. RunSetupExpand does nothing if the .bat file is missing, yet the start
-                // message below still prints.
+                // it, so both must be there.
                 RunSetupExpand(batSetupPath);
                 Console.WriteLine("启动RTX高级群插件安装程序");
             }
@@ -123,9 +122,8 @@ namespace SetupExpand
                 var procStartInfo = new ProcessStartInfo(setupPath);
                 procStartInfo.UseShellExecute = false;
                 procStartInfo.CreateNoWindow = false;
-                // Standard output is redirected but never read, so a child that writes enough to
-                // fill the pipe buffer can block while WaitForExit waits on it forever.
-                procStartInfo.RedirectStandardOutput = true;
+                // Standard output is not redirected: the child writes to this console.
+                procStartInfo.RedirectStandardOutput = false;
                 proc.StartInfo = procStartInfo;
                 proc.Start();
 

@@ -10,7 +10,7 @@ using System.Windows.Forms;
 using Alchemy;
 using Alchemy.Classes;
 using Newtonsoft.Json;
-using ZChatEntity;
+using GroupChat2013.Entity;
 
 namespace ZChatServer
 {
@@ -18,7 +18,7 @@ namespace ZChatServer
     {
         public WebSocketServer server;
         public ConcurrentDictionary<UserContext, UserInfo> users;
-        private string connectionStr = @"Server=db.example;Database=chat_db;User Id=chat_user;Password=<password>";
+        private string connectionStr = Properties.Settings.Default.ConnectionString;
 
         public MainForm()
         {
@@ -50,6 +50,10 @@ namespace ZChatServer
                             Message(context, request);
                             break;
                         case "history":
+                            if (users.ContainsKey(context))
+                            {
+                                History(context);
+                            }
                             break;
                     }
                 }
@@ -81,35 +85,11 @@ namespace ZChatServer
                         };
                         context.Send(JsonConvert.SerializeObject(resp));
 
-                        // 读取历史消息记录
-                        sql = "select * from messages order by date";
-                        using(SqlCommand cmd2 = new SqlCommand(sql, cn))
-                        using(SqlDataReader dr = cmd2.ExecuteReader())
+                        History(context);
+
+                        dynamic user = new UserInfo
                         {
-                            var history = new
-                            {
-                                command = "message",
-                                history = new List<object>()
-                            };
-
-                            while(dr.Read())
-                            {
-                                history.history.Add(new
-                                {
-                                    content = dr["content"],
-                                    user = new
-                                    {
-                                        username = dr["username"]
-                                    }
-                                });
-                            }
-
-                            context.Send(JsonConvert.SerializeObject(history));
-                        }
-
-                        dynamic user = new
-                        {
-                            username = msg.username
+                            UserName = msg.username
                         };
 
                         var joinResp = new
@@ -127,6 +107,39 @@ namespace ZChatServer
                             });
                         }
                     }
+                }
+            }
+        }
+
+        private void History(UserContext context)
+        {
+            using(SqlConnection cn = new SqlConnection(connectionStr))
+            {
+                cn.Open();
+                // 读取历史消息记录
+                string sql = "select * from messages order by date";
+                using(SqlCommand cmd2 = new SqlCommand(sql, cn))
+                using(SqlDataReader dr = cmd2.ExecuteReader())
+                {
+                    var history = new
+                    {
+                        command = "message",
+                        history = new List<object>()
+                    };
+
+                    while(dr.Read())
+                    {
+                        history.history.Add(new
+                        {
+                            content = dr["content"],
+                            user = new
+                            {
+                                username = dr["username"]
+                            }
+                        });
+                    }
+
+                    context.Send(JsonConvert.SerializeObject(history));
                 }
             }
         }
