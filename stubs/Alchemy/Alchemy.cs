@@ -16,7 +16,7 @@ namespace Alchemy
         public WebSocketServer(int port, IPAddress address)
         {
             server = new WebSocketSharp.Server.WebSocketServer(address, port);
-            server.AddWebSocketService("/", () => new Connection(this));
+            server.AddWebSocketService<Connection>("/", connection => connection.Owner = this);
         }
 
         /// <summary>
@@ -41,26 +41,26 @@ namespace Alchemy
 
         private class Connection : WebSocketBehavior
         {
-            private readonly WebSocketServer owner;
             private readonly UserContext context;
             private Timer idle;
 
-            public Connection(WebSocketServer owner)
+            public Connection()
             {
-                this.owner = owner;
                 context = new UserContext(Send);
             }
 
+            public WebSocketServer Owner { private get; set; }
+
             protected override void OnOpen()
             {
-                idle = new Timer(state => Sessions.CloseSession(ID), null, owner.TimeOut, Timeout.InfiniteTimeSpan);
+                idle = new Timer(state => Sessions.CloseSession(ID), null, Owner.TimeOut, Timeout.InfiniteTimeSpan);
             }
 
             protected override void OnMessage(MessageEventArgs e)
             {
-                idle.Change(owner.TimeOut, Timeout.InfiniteTimeSpan);
+                idle.Change(Owner.TimeOut, Timeout.InfiniteTimeSpan);
                 context.DataFrame = e.Data;
-                owner.OnReceive?.Invoke(context);
+                Owner.OnReceive?.Invoke(context);
             }
 
             protected override void OnClose(CloseEventArgs e)
