@@ -49,8 +49,9 @@ class TdsServer
             var stream = client.GetStream();
             try
             {
-                while (ReadMessage(stream, out var type, out var payload))
+                while (true)
                 {
+                    var payload = ReadMessage(stream, out var type);
                     var reply = type switch
                     {
                         0x12 => PreLogin(),
@@ -68,42 +69,20 @@ class TdsServer
         }
     }
 
-    static bool ReadMessage(Stream stream, out byte type, out byte[] payload)
+    // A client that hangs up ends the read with EndOfStreamException, an IOException.
+    static byte[] ReadMessage(Stream stream, out byte type)
     {
         var message = new MemoryStream();
         var header = new byte[8];
-        type = 0;
         do
         {
-            if (!ReadExactly(stream, header))
-            {
-                payload = null;
-                return false;
-            }
+            stream.ReadExactly(header);
             type = header[0];
             var body = new byte[(header[2] << 8 | header[3]) - 8];
-            if (!ReadExactly(stream, body))
-            {
-                payload = null;
-                return false;
-            }
+            stream.ReadExactly(body);
             message.Write(body);
         } while ((header[1] & 0x01) == 0);
-        payload = message.ToArray();
-        return true;
-    }
-
-    static bool ReadExactly(Stream stream, byte[] buffer)
-    {
-        try
-        {
-            stream.ReadExactly(buffer);
-            return true;
-        }
-        catch (EndOfStreamException)
-        {
-            return false;
-        }
+        return message.ToArray();
     }
 
     static void WriteMessage(Stream stream, byte[] payload)
