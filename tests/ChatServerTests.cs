@@ -92,9 +92,17 @@ namespace ZChat.Tests
             return (JArray)history["history"];
         }
 
+        public void Close()
+        {
+            socket.Close();
+        }
+
         public void Dispose()
         {
-            Send(new { command = "quit" });
+            if (socket.ReadyState == WebSocketState.Open)
+            {
+                Send(new { command = "quit" });
+            }
             socket.Close();
         }
     }
@@ -164,8 +172,10 @@ namespace ZChat.Tests
             }
         }
 
-        [Fact]
-        public void QuitReachesTheOthers()
+        [Theory]
+        [InlineData(true)]
+        [InlineData(false)]
+        public void QuitOrADisconnectReachesTheOthers(bool sendsQuit)
         {
             using (var alice = new ChatClient())
             using (var bob = new ChatClient())
@@ -173,7 +183,14 @@ namespace ZChat.Tests
                 alice.Join("alice");
                 bob.Join("bob");
                 alice.Next();
-                alice.Send(new { command = "quit" });
+                if (sendsQuit)
+                {
+                    alice.Send(new { command = "quit" });
+                }
+                else
+                {
+                    alice.Close();
+                }
 
                 var quit = bob.Next();
                 Assert.Equal("quit", (string)quit["command"]);

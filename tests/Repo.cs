@@ -42,6 +42,15 @@ namespace ZChat.Tests
             return Process.Start(info);
         }
 
+        /// <summary>
+        /// Writes an executable shell script, to stand where a program is started.
+        /// </summary>
+        public static void Script(string path, string body)
+        {
+            File.WriteAllText(path, "#!/bin/sh\n" + body + "\n");
+            Process.Start("chmod", "+x \"" + path + "\"").WaitForExit();
+        }
+
         public static string TempFolder()
         {
             var folder = System.IO.Path.Combine(System.IO.Path.GetTempPath(), System.IO.Path.GetRandomFileName());

@@ -1,5 +1,7 @@
+using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Threading.Tasks;
 using Xunit;
 
 namespace ZChat.Tests
@@ -72,6 +74,18 @@ namespace ZChat.Tests
         }
 
         [Fact]
+        public void ChromeInstallerThatWritesMuchStillFinishes()
+        {
+            var folder = InstallFolder();
+            Repo.Script(Path.Combine(folder, "ChromeSetup", "ChromeSetup.exe"), "head -c 1000000 /dev/zero | tr '\\0' x; echo");
+
+            var run = Task.Run(() => RunSetupExpand(folder, Repo.TempFolder()));
+
+            Assert.True(run.Wait(TimeSpan.FromSeconds(60)), "SetupExpand hangs");
+            Assert.Contains("Chrome浏览器安装完成", run.Result);
+        }
+
+        [Fact]
         public void PluginInstallerRunsWhenThePluginIsThere()
         {
             var output = RunSetupExpand(InstallFolder(), Repo.TempFolder());
@@ -107,6 +121,18 @@ namespace ZChat.Tests
 
             Assert.Contains("ChromeSetup stand-in: " + folder, output);
             Assert.Contains("setupPlugin stand-in: " + folder, output);
+        }
+
+        [Fact]
+        public void AfterInstallPassesAFolderWithSpacesAsOneArgument()
+        {
+            var folder = Path.Combine(Repo.TempFolder(), "Program Files");
+            Directory.CreateDirectory(folder);
+            Repo.Script(Path.Combine(folder, "SetupExpand.exe"), "echo \"SetupExpand arguments: $#: $1\"");
+
+            var output = SetupExpandTests.Run(Repo.Built("001_CustomAction/example", "net48", "InstallHost.exe"), folder, Repo.TempFolder());
+
+            Assert.Contains("SetupExpand arguments: 1: " + folder, output);
         }
     }
 }

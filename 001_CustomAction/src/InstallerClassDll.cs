@@ -52,8 +52,9 @@ namespace CustomAction
 				startInfo.RedirectStandardOutput = false;
 				process1.StartInfo = startInfo;
 				// Setting Arguments here still takes effect because the process holds this same
-				// start-info object.
-				startInfo.Arguments = rootPath;
+				// start-info object. The path goes in quoted, so a folder with spaces stays one
+				// argument; trailing backslashes are doubled so they do not escape the closing quote.
+				startInfo.Arguments = "\"" + rootPath + new string('\\', rootPath.Length - rootPath.TrimEnd('\\').Length) + "\"";
 				process1.Start();
 				// Installation does not continue until the program exits.
 				process1.WaitForExit();

@@ -22,7 +22,7 @@ namespace ZChatClient
             this.FilePath = System.IO.Path.GetDirectoryName(fullName).Replace(Application.StartupPath + "\\", "");
             this.RelativePath = this.FilePath.Replace(Application.StartupPath + "\\", "");
             this.FileName = System.IO.Path.GetFileName(fullName);
-            this.Name = FileName.Substring(0, FileName.IndexOf('.'));
+            this.Name = FileName.Split('.')[0];
             try
             {
                 this.Image = System.Drawing.Image.FromFile(fullName);

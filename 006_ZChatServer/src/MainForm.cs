@@ -57,10 +57,12 @@ namespace ZChatServer
                             break;
                     }
                 }
-                catch
+                catch (Exception ex)
                 {
+                    logRichTextBox.BeginInvoke(new Action(() => logRichTextBox.AppendText(ex.Message + Environment.NewLine)));
                 }
             };
+            server.OnDisconnect = context => UserQuit(context);
             server.Start();
         }
 

@@ -29,6 +29,11 @@ namespace Alchemy
         /// </summary>
         public Action<UserContext> OnReceive { get; set; }
 
+        /// <summary>
+        /// Called with the connection's context once it has closed, whoever closed it.
+        /// </summary>
+        public Action<UserContext> OnDisconnect { get; set; }
+
         public void Start()
         {
             server.Start();
@@ -66,6 +71,7 @@ namespace Alchemy
             protected override void OnClose(CloseEventArgs e)
             {
                 idle.Dispose();
+                Owner.OnDisconnect?.Invoke(context);
             }
         }
     }
