@@ -23,10 +23,10 @@ namespace ZChat.Tests
         {
             database = Repo.Start("dotnet", string.Join(" ", new[] {
                 Repo.Built("stubs/SqlServer", "net10.0", "SqlServer.dll"),
-                Repo.Path("006_ZChatServer", "schema.sql"),
+                Repo.Path("ZChatServer", "schema.sql"),
                 Repo.Path("stubs", "SqlServer", "users.sql") }.Select(p => "\"" + p + "\"")));
             database.StandardOutput.ReadLine();
-            server = Repo.Start("mono", "\"" + Repo.Built("006_ZChatServer", "net48", "ZChatServer.exe") + "\"");
+            server = Repo.Start("mono", "\"" + Repo.Built("ZChatServer", "net48", "ZChatServer.exe") + "\"");
             for (var waited = 0; ; waited += 200)
             {
                 try

@@ -16,7 +16,7 @@ namespace ZChat.Tests
         internal static string InstallFolder()
         {
             var folder = Repo.TempFolder();
-            File.Copy(Repo.Built("004_SetupExpand", "net48", "SetupExpand.exe"), Path.Combine(folder, "SetupExpand.exe"));
+            File.Copy(Repo.Built("SetupExpand", "net48", "SetupExpand.exe"), Path.Combine(folder, "SetupExpand.exe"));
             var stubs = Repo.Path("stubs", "setup");
             foreach (var file in Directory.GetFiles(stubs, "*", SearchOption.AllDirectories))
             {
@@ -117,7 +117,7 @@ namespace ZChat.Tests
         {
             var folder = SetupExpandTests.InstallFolder();
 
-            var output = SetupExpandTests.Run(Repo.Built("001_CustomAction/example", "net48", "InstallHost.exe"), folder, Repo.TempFolder());
+            var output = SetupExpandTests.Run(Repo.Built("CustomAction/example", "net48", "InstallHost.exe"), folder, Repo.TempFolder());
 
             Assert.Contains("ChromeSetup stand-in: " + folder, output);
             Assert.Contains("setupPlugin stand-in: " + folder, output);
@@ -130,7 +130,7 @@ namespace ZChat.Tests
             Directory.CreateDirectory(folder);
             Repo.Script(Path.Combine(folder, "SetupExpand.exe"), "echo \"SetupExpand arguments: $#: $1\"");
 
-            var output = SetupExpandTests.Run(Repo.Built("001_CustomAction/example", "net48", "InstallHost.exe"), folder, Repo.TempFolder());
+            var output = SetupExpandTests.Run(Repo.Built("CustomAction/example", "net48", "InstallHost.exe"), folder, Repo.TempFolder());
 
             Assert.Contains("SetupExpand arguments: 1: " + folder, output);
         }
