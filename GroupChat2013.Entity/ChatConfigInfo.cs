@@ -34,7 +34,7 @@ namespace GroupChat2013.Entity
                 // so reading Color changes FontColor.
                 if (FontColor == 0)
                 {
-                    FontColor = (int)0x01000000;
+                    FontColor = 0x01000000;
                 }
                 return Color.FromArgb(FontColor);
             }
@@ -77,8 +77,7 @@ namespace GroupChat2013.Entity
                 {
                     fontStyle |= FontStyle.Underline;
                 }
-                Font font = new Font(FontName, FontSize, fontStyle);
-                return font;
+                return new Font(FontName, FontSize, fontStyle);
             }
             // Only the name, size and style flags are kept, so any other Font settings are lost.
             set

@@ -48,7 +48,7 @@ namespace GroupChat2013.Entity
                 // An unset colour gets a fixed default, which is also stored back into FontColor.
                 if (FontColor == 0)
                 {
-                    FontColor = (int)0x01000000;
+                    FontColor = 0x01000000;
                 }
                 return Color.FromArgb(FontColor);
             }
@@ -87,8 +87,7 @@ namespace GroupChat2013.Entity
                 {
                     fontStyle |= FontStyle.Underline;
                 }
-                Font font = new Font(FontName, FontSize, fontStyle);
-                return font;
+                return new Font(FontName, FontSize, fontStyle);
             }
             // Copies only the name, size and the four style flags.
             set
