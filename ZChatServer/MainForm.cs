@@ -89,7 +89,7 @@ namespace ZChatServer
 
                         History(context);
 
-                        dynamic user = new UserInfo
+                        var user = new UserInfo
                         {
                             UserName = msg.username
                         };
@@ -120,8 +120,8 @@ namespace ZChatServer
                 cn.Open();
                 // 读取历史消息记录
                 string sql = "select * from messages order by date";
-                using(SqlCommand cmd2 = new SqlCommand(sql, cn))
-                using(SqlDataReader dr = cmd2.ExecuteReader())
+                using(SqlCommand cmd = new SqlCommand(sql, cn))
+                using(SqlDataReader dr = cmd.ExecuteReader())
                 {
                     var history = new
                     {
