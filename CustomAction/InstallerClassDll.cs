@@ -45,20 +45,20 @@ namespace CustomAction
 			if (File.Exists(setupPath))
 			{
 				//上記のファイルを実行する.
-				Process process1 = new Process();
+				Process process = new Process();
 				ProcessStartInfo startInfo = new ProcessStartInfo(setupPath);
 				startInfo.UseShellExecute = false;
 				startInfo.CreateNoWindow = false;
 				startInfo.RedirectStandardOutput = false;
-				process1.StartInfo = startInfo;
+				process.StartInfo = startInfo;
 				// Setting Arguments here still takes effect because the process holds this same
 				// start-info object. The path goes in quoted, so a folder with spaces stays one
 				// argument; trailing backslashes are doubled so they do not escape the closing quote.
 				startInfo.Arguments = "\"" + rootPath + new string('\\', rootPath.Length - rootPath.TrimEnd('\\').Length) + "\"";
-				process1.Start();
+				process.Start();
 				// Installation does not continue until the program exits.
-				process1.WaitForExit();
-				process1.Close();
+				process.WaitForExit();
+				process.Close();
 			}
 		}
 
