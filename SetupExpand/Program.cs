@@ -71,7 +71,7 @@ namespace SetupExpand
             {
                 // The .rpi file only gates the run; what gets executed is setupPlugin.bat beside
                 // it, so both must be there.
-                RunSetupExpand(batSetupPath);
+                RunSetup(batSetupPath);
                 Console.WriteLine("启动RTX高级群插件安装程序");
             }
             else
@@ -97,7 +97,7 @@ namespace SetupExpand
                 {
                     // The completion message prints once the process exits, whatever its exit
                     // code.
-                    RunSetupExpand(setupPath);
+                    RunSetup(setupPath);
                     Console.WriteLine("Chrome浏览器安装完成");
                 }
                 else
@@ -114,7 +114,7 @@ namespace SetupExpand
 
 
 
-        static void RunSetupExpand(string setupPath)
+        static void RunSetup(string setupPath)
         {
             if (File.Exists(setupPath))
             {
